@@ -59,6 +59,7 @@ namespace OutlookExcelListaus
 
         public void OnBeginShutdown(ref Array custom)
         {
+            Log("OnBeginShutdown");
         }
 
         #endregion

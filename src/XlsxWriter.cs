@@ -47,8 +47,10 @@ namespace OutlookExcelListaus
             int received = rows.FindAll(r => r.IsReceived).Count;
             List<string[]> facts = new List<string[]>();
             facts.Add(new[] { Loc.T("xlsx.sField"), Loc.T("xlsx.sValue") });
-            facts.Add(new[] { Loc.T("xlsx.sRange"), options.StartDate.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture)
-                + " – " + options.EndDate.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture) });
+            // Valituista viesteistä vietäessä aikaväliä ei käytetä.
+            if (!options.SelectedOnly)
+                facts.Add(new[] { Loc.T("xlsx.sRange"), options.StartDate.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture)
+                    + " – " + options.EndDate.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture) });
             facts.Add(new[] { Loc.T("xlsx.sTotal"), rows.Count.ToString(CultureInfo.InvariantCulture) });
             facts.Add(new[] { Loc.T("xlsx.sReceived"), received.ToString(CultureInfo.InvariantCulture) });
             facts.Add(new[] { Loc.T("xlsx.sSent"), (rows.Count - received).ToString(CultureInfo.InvariantCulture) });

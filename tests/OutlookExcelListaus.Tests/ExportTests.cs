@@ -92,6 +92,20 @@ namespace OutlookExcelListaus.Tests
             }
         }
 
+        [Fact]
+        public void Xlsx_SelectedOnlyHasScopeNoteAndNoDateRange()
+        {
+            string path = TempFile(".xlsx");
+            new XlsxWriter().Write(path, Rows, new ListingOptions { SelectedOnly = true });
+
+            using (XLWorkbook workbook = new XLWorkbook(path))
+            {
+                Dictionary<string, string> summary = Summary(workbook.Worksheet("Summary"));
+                Assert.Equal(Loc.T("xlsx.sSelectedNoteText"), summary["Scope"]);
+                Assert.False(summary.ContainsKey("Date range"));
+            }
+        }
+
         private static Dictionary<string, string> Summary(IXLWorksheet sheet)
         {
             Dictionary<string, string> facts = new Dictionary<string, string>();

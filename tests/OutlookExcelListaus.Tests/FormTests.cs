@@ -155,14 +155,16 @@ namespace OutlookExcelListaus.Tests
             using (OptionsForm form = new OptionsForm())
             {
                 DialogResult result;
+                List<string> texts = new List<string>();
                 ShowOptions(form, () =>
                 {
                     TestSupport.All<ComboBox>(form)[0].SelectedIndex = 1;
-                    Assert.Equal("Mukautettu", TestSupport.All<ComboBox>(form)[1].Items[0]);
+                    texts.Add(form.Controls[0].Text);
+                    texts.Add((string)TestSupport.All<ComboBox>(form)[1].Items[0]);
                     ClickExport(form);
                 }, out result);
-                Loc.Language = "fi";
-                Assert.NotNull(TestSupport.ByText<Button>(form, "form.ok"));
+
+                Assert.Equal(new[] { "Kieli:", "Mukautettu" }, texts);
                 Assert.Equal("fi", form.Result.Language);
             }
         }

@@ -31,16 +31,23 @@ namespace OutlookExcelListaus.Tests
         public static void WithDialogs(Action run, Action<Form> onForm)
         {
             HashSet<Form> seen = new HashSet<Form>();
+            Exception failure = null;
             using (Timer timer = new Timer { Interval = 100 })
             {
                 timer.Tick += delegate
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                        if (form.Visible && seen.Add(form)) form.BeginInvoke(new Action(() => onForm(form)));
+                        if (form.Visible && seen.Add(form)) form.BeginInvoke(new Action(delegate
+                        {
+                            // A failure closes the form, so that a modal loop cannot hang the test run.
+                            try { onForm(form); }
+                            catch (Exception e) { failure = failure ?? e; form.Close(); }
+                        }));
                 };
                 timer.Start();
                 run();
             }
+            if (failure != null) throw failure;
         }
 
         /// <summary>The text of a message box, or null for another form. Mono draws it from a private field.</summary>

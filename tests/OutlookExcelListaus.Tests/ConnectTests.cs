@@ -28,21 +28,14 @@ namespace OutlookExcelListaus.Tests
         /// <summary>Clicks the ribbon button; <paramref name="fill"/> fills the options dialog, message box texts are returned.</summary>
         private static List<string> ClickGenerate(Connect connect, Action<OptionsForm> fill)
         {
-            List<string> messages = new List<string>();
-            TestSupport.WithDialogs(() => connect.OnGenerateClick(null), form =>
+            return TestSupport.WithDialogs(() => connect.OnGenerateClick(null), form =>
             {
                 if (form is OptionsForm options)
                 {
                     fill(options);
                     TestSupport.ByText<Button>(options, "form.ok").PerformClick();
                 }
-                else if (TestSupport.MessageText(form) != null)
-                {
-                    messages.Add(TestSupport.MessageText(form));
-                    form.Close();
-                }
             });
-            return messages;
         }
 
         private static void SetDates(OptionsForm options, DateTime start, DateTime end)

@@ -14,23 +14,15 @@ namespace OutlookExcelListaus.Tests
             Loc.Language = "en";
         }
 
-        /// <summary>Shows the dialog as Connect does; <paramref name="drive"/> works its controls, and message boxes are closed and their texts collected.</summary>
+        /// <summary>Shows the dialog as Connect does, <paramref name="drive"/> works its controls; returns the message box texts.</summary>
         private static List<string> ShowOptions(OptionsForm options, Action drive, out DialogResult result)
         {
-            List<string> messages = new List<string>();
             DialogResult shown = DialogResult.None;
-            TestSupport.WithDialogs(() => shown = options.ShowDialog(), form =>
+            List<string> messages = TestSupport.WithDialogs(() => shown = options.ShowDialog(), form =>
             {
-                if (form == options)
-                {
-                    drive();
-                    if (options.Visible) options.Close();
-                }
-                else if (TestSupport.MessageText(form) != null)
-                {
-                    messages.Add(TestSupport.MessageText(form));
-                    form.Close();
-                }
+                if (form != options) return;
+                drive();
+                if (options.Visible) options.Close();
             });
             result = shown;
             return messages;

@@ -25,12 +25,14 @@ namespace OutlookExcelListaus.Tests
         }
 
         /// <summary>
-        /// Runs <paramref name="run"/> and hands each form that opens meanwhile, modal ones too, once to
-        /// <paramref name="onForm"/>. The hand-over is posted, since Mono does not tick a timer again inside its own tick.
+        /// Runs <paramref name="run"/> and hands each other form that opens meanwhile, modal ones too, once to
+        /// <paramref name="onForm"/>; message boxes are closed and their texts returned. The hand-over is posted,
+        /// since Mono does not tick a timer again inside its own tick.
         /// </summary>
-        public static void WithDialogs(Action run, Action<Form> onForm)
+        public static List<string> WithDialogs(Action run, Action<Form> onForm)
         {
             HashSet<Form> seen = new HashSet<Form>();
+            List<string> messages = new List<string>();
             Exception failure = null;
             using (Timer timer = new Timer { Interval = 100 })
             {
@@ -40,7 +42,12 @@ namespace OutlookExcelListaus.Tests
                         if (form.Visible && seen.Add(form)) form.BeginInvoke(new Action(delegate
                         {
                             // A failure closes the form, so that a modal loop cannot hang the test run.
-                            try { onForm(form); }
+                            try
+                            {
+                                string text = MessageText(form);
+                                if (text == null) onForm(form);
+                                else { messages.Add(text); form.Close(); }
+                            }
                             catch (Exception e) { failure = failure ?? e; form.Close(); }
                         }));
                 };
@@ -48,10 +55,11 @@ namespace OutlookExcelListaus.Tests
                 run();
             }
             if (failure != null) throw failure;
+            return messages;
         }
 
         /// <summary>The text of a message box, or null for another form. Mono draws it from a private field.</summary>
-        public static string MessageText(Form form)
+        private static string MessageText(Form form)
         {
             FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
             return text == null ? null : (string)text.GetValue(form);

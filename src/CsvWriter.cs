@@ -46,6 +46,8 @@ namespace OutlookExcelListaus
         internal static string Escape(string field)
         {
             if (string.IsNullOrEmpty(field)) return string.Empty;
+            // Kaavamerkillä alkavan kentän eteen heittomerkki, jottei Excel laske sitä kaavana.
+            if ("=+-@\t\r".IndexOf(field[0]) >= 0) field = "'" + field;
             bool mustQuote = field.IndexOf(Separator) >= 0
                 || field.IndexOf('"') >= 0 || field.IndexOf('\n') >= 0 || field.IndexOf('\r') >= 0;
             if (!mustQuote) return field;

@@ -22,16 +22,22 @@ namespace OutlookExcelListaus.Tests
         }
 
         [Fact]
-        public void Csv_BomSeparatorQuotingAndDateFormats()
+        public void Csv_BomSeparatorQuotingFormulaPrefixAndDateFormats()
         {
             string path = TempFile(".csv");
-            new CsvWriter().Write(path, Rows, new ListingOptions { PreviewLineCount = 2 });
+            List<MailRow> rows = new List<MailRow>(Rows)
+            {
+                new MailRow { Date = new DateTime(2026, 3, 18, 7, 0, 0), Type = "Received", PartyName = "+Team Alpha",
+                    PartyEmail = "team@example.com", Subject = "=1+2 totals", BodyLines = "-5% off; this week" }
+            };
+            new CsvWriter().Write(path, rows, new ListingOptions { PreviewLineCount = 2 });
 
             byte[] bytes = File.ReadAllBytes(path);
             Assert.Equal(new byte[] { 0xEF, 0xBB, 0xBF }, bytes.Take(3));
             Assert.Equal("Date;Time;Type;Contact name;Contact email;Subject;Message\r\n"
                 + "02.03.2026;09:05;Received;\"Virtanen; Anna\";anna@example.com;\"Say \"\"hi\"\"\";\"line 1\nline 2\"\r\n"
-                + "03.03.2026;14:30;Sent;Pekka;pekka@example.net;Plain;\r\n", File.ReadAllText(path));
+                + "03.03.2026;14:30;Sent;Pekka;pekka@example.net;Plain;\r\n"
+                + "18.03.2026;07:00;Received;'+Team Alpha;team@example.com;'=1+2 totals;\"'-5% off; this week\"\r\n", File.ReadAllText(path));
         }
 
         [Fact]

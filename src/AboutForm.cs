@@ -29,7 +29,7 @@ namespace OutlookExcelListaus
 
             Label title = new Label
             {
-                Text = "Outlook: Search to Export",
+                Text = Loc.ProductName,
                 Left = 16,
                 Top = 16,
                 Width = 348,

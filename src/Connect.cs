@@ -103,7 +103,7 @@ namespace OutlookExcelListaus
                 if (_application == null)
                 {
                     MessageBox.Show(Loc.T("msg.noOutlook"),
-                        "Outlook: Search to Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        Loc.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -141,7 +141,7 @@ namespace OutlookExcelListaus
                     if (rows.Count == 0)
                     {
                         MessageBox.Show(Loc.T("msg.noMessages"),
-                            "Outlook: Search to Export", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            Loc.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         return;
                     }
 
@@ -177,7 +177,7 @@ namespace OutlookExcelListaus
             {
                 Cursor.Current = Cursors.Default;
                 MessageBox.Show(Loc.T("msg.exportFailed") + "\r\n\r\n" + ex.Message,
-                    "Outlook: Search to Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Loc.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -15,13 +15,13 @@ namespace OutlookExcelListaus
         private const string TransportHeadersSchema =
             "http://schemas.microsoft.com/mapi/proptag/0x007D001F";
 
-        private Microsoft.Office.Interop.Outlook.Application _app;
+        private Application _app;
         private Action<int, int> _progress;
         private Func<bool> _isCancelled;
         private int _processed;
         private int _matched;
 
-        public MailCollector(Microsoft.Office.Interop.Outlook.Application app)
+        public MailCollector(Application app)
         {
             _app = app;
         }
@@ -45,7 +45,7 @@ namespace OutlookExcelListaus
                 var ns = _app.GetNamespace("MAPI");
                 if (options.IncludeReceived)
                 {
-                    var inbox = ns.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderInbox);
+                    var inbox = ns.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
                     CollectFolder(inbox, options, received: true, rows: rows);
                     if (options.IncludeSubfolders)
                         CollectSubfolders(inbox, options, received: true, rows: rows);
@@ -55,7 +55,7 @@ namespace OutlookExcelListaus
                 // cancelled. Rows gathered before cancelling are still sorted and returned.
                 if (options.IncludeSent && !_isCancelled())
                 {
-                    var sent = ns.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderSentMail);
+                    var sent = ns.GetDefaultFolder(OlDefaultFolders.olFolderSentMail);
                     CollectFolder(sent, options, received: false, rows: rows);
                     if (options.IncludeSubfolders)
                         CollectSubfolders(sent, options, received: false, rows: rows);
@@ -77,7 +77,7 @@ namespace OutlookExcelListaus
             string sentEntryId = null;
             try
             {
-                var sentFolder = ns.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderSentMail);
+                var sentFolder = ns.GetDefaultFolder(OlDefaultFolders.olFolderSentMail);
                 sentEntryId = sentFolder.EntryID;
                 Release(sentFolder);
             }
@@ -96,12 +96,12 @@ namespace OutlookExcelListaus
                             if (_isCancelled())
                                 break;
                             object item = selection[i];
-                            if (item is Microsoft.Office.Interop.Outlook.MailItem mail)
+                            if (item is MailItem mail)
                             {
                                 bool received = true;
                                 try
                                 {
-                                    var parentFolder = mail.Parent as Microsoft.Office.Interop.Outlook.MAPIFolder;
+                                    var parentFolder = mail.Parent as MAPIFolder;
                                     if (parentFolder != null)
                                     {
                                         // Only the default Sent folder itself counts as sent; a
@@ -142,7 +142,7 @@ namespace OutlookExcelListaus
         }
 
         /// <summary>Kulkee valittu kansio alikansioineen rekursiivisesti.</summary>
-        private void CollectSubfolders(Microsoft.Office.Interop.Outlook.MAPIFolder folder, ListingOptions options,
+        private void CollectSubfolders(MAPIFolder folder, ListingOptions options,
                                        bool received, List<MailRow> rows)
         {
             Folders subFolders = null;
@@ -151,7 +151,7 @@ namespace OutlookExcelListaus
 
             // Each subfolder is scanned itself and then recursed into, so the whole tree below the
             // root is covered depth-first. The root itself is scanned by the caller, not here.
-            foreach (Microsoft.Office.Interop.Outlook.MAPIFolder sub in subFolders)
+            foreach (MAPIFolder sub in subFolders)
             {
                 try
                 {
@@ -170,7 +170,7 @@ namespace OutlookExcelListaus
         }
 
         /// <summary>Lajittele päivämäärään laskevasti ja lyö rikki alkamispäivässä, ei tarvitse juosta kaikkea läpi.</summary>
-        private void CollectFolder(Microsoft.Office.Interop.Outlook.MAPIFolder folder, ListingOptions options,
+        private void CollectFolder(MAPIFolder folder, ListingOptions options,
                                    bool received, List<MailRow> rows)
         {
             Items items = folder.Items;
@@ -188,7 +188,7 @@ namespace OutlookExcelListaus
                     Release(item);
                     break;
                 }
-                if (item is Microsoft.Office.Interop.Outlook.MailItem mail)
+                if (item is MailItem mail)
                 {
                     var date = SafeDate(mail, received);
                     // An item with no readable date (MinValue) or dated after EndDate is skipped
@@ -222,7 +222,7 @@ namespace OutlookExcelListaus
             Release(items);
         }
 
-        private bool PassesFilters(Microsoft.Office.Interop.Outlook.MailItem mail, ListingOptions options,
+        private bool PassesFilters(MailItem mail, ListingOptions options,
                                    bool received, out MailRow row, DateTime date)
         {
             row = null;
@@ -319,7 +319,7 @@ namespace OutlookExcelListaus
             return false;
         }
 
-        private static bool IsMarketing(Microsoft.Office.Interop.Outlook.MailItem mail, string senderText)
+        private static bool IsMarketing(MailItem mail, string senderText)
         {
             string transportHeaders = null;
             try
@@ -337,7 +337,7 @@ namespace OutlookExcelListaus
             return IsMarketingHeadersOrSender(transportHeaders, senderText);
         }
 
-        private static DateTime SafeDate(Microsoft.Office.Interop.Outlook.MailItem mail, bool received)
+        private static DateTime SafeDate(MailItem mail, bool received)
         {
             try
             {
@@ -349,33 +349,33 @@ namespace OutlookExcelListaus
             }
         }
 
-        private static string SafeSubject(Microsoft.Office.Interop.Outlook.MailItem mail)
+        private static string SafeSubject(MailItem mail)
         {
             try { return mail.Subject ?? string.Empty; }
             catch { return string.Empty; }
         }
 
-        private static string SafeBody(Microsoft.Office.Interop.Outlook.MailItem mail)
+        private static string SafeBody(MailItem mail)
         {
             try { return mail.Body; }
             catch { return string.Empty; }
         }
 
-        private static string SafeCategories(Microsoft.Office.Interop.Outlook.MailItem mail)
+        private static string SafeCategories(MailItem mail)
         {
             try { return mail.Categories ?? string.Empty; }
             catch { return string.Empty; }
         }
 
-        private static string GetImportance(Microsoft.Office.Interop.Outlook.MailItem mail)
+        private static string GetImportance(MailItem mail)
         {
             try
             {
                 switch (mail.Importance)
                 {
-                    case Microsoft.Office.Interop.Outlook.OlImportance.olImportanceLow:
+                    case OlImportance.olImportanceLow:
                         return Loc.T("xlsx.impLow");
-                    case Microsoft.Office.Interop.Outlook.OlImportance.olImportanceHigh:
+                    case OlImportance.olImportanceHigh:
                         return Loc.T("xlsx.impHigh");
                     default:
                         return string.Empty;
@@ -385,7 +385,7 @@ namespace OutlookExcelListaus
         }
 
         // Attachment file names; hidden attachments are skipped.
-        private static string GetAttachmentNames(Microsoft.Office.Interop.Outlook.MailItem mail)
+        private static string GetAttachmentNames(MailItem mail)
         {
             var names = new List<string>();
             try
@@ -444,7 +444,7 @@ namespace OutlookExcelListaus
         private const string AttachmentHiddenSchema =
             "http://schemas.microsoft.com/mapi/proptag/0x7FFE000B";
 
-        private static void GetSenderParts(Microsoft.Office.Interop.Outlook.MailItem mail, out string name, out string email)
+        private static void GetSenderParts(MailItem mail, out string name, out string email)
         {
             name = string.Empty;
             email = string.Empty;
@@ -481,7 +481,7 @@ namespace OutlookExcelListaus
                 name = email;
         }
 
-        private static void GetRecipientParts(Microsoft.Office.Interop.Outlook.MailItem mail, out string names, out string emails)
+        private static void GetRecipientParts(MailItem mail, out string names, out string emails)
         {
             var ns = new List<string>();
             var es = new List<string>();
@@ -490,7 +490,7 @@ namespace OutlookExcelListaus
                 var recipients = mail.Recipients;
                 if (recipients != null)
                 {
-                    foreach (Microsoft.Office.Interop.Outlook.Recipient r in recipients)
+                    foreach (Recipient r in recipients)
                     {
                         try
                         {

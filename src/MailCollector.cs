@@ -461,9 +461,9 @@ namespace OutlookExcelListaus
                     {
                         try
                         {
-                            var ex = addr.GetExchangeUser();
-                            if (ex != null && !string.IsNullOrWhiteSpace(ex.PrimarySmtpAddress))
-                                email = ex.PrimarySmtpAddress.Trim();
+                            var exchangeUser = addr.GetExchangeUser();
+                            if (exchangeUser != null && !string.IsNullOrWhiteSpace(exchangeUser.PrimarySmtpAddress))
+                                email = exchangeUser.PrimarySmtpAddress.Trim();
                         }
                         catch { }
                         Release(addr);
@@ -483,8 +483,8 @@ namespace OutlookExcelListaus
 
         private static void GetRecipientParts(MailItem mail, out string names, out string emails)
         {
-            var ns = new List<string>();
-            var es = new List<string>();
+            var nameList = new List<string>();
+            var emailList = new List<string>();
             try
             {
                 var recipients = mail.Recipients;
@@ -497,7 +497,7 @@ namespace OutlookExcelListaus
                             string n = null;
                             try { n = r.Name; } catch { }
                             if (!string.IsNullOrWhiteSpace(n))
-                                ns.Add(n.Trim());
+                                nameList.Add(n.Trim());
 
                             string addr = null;
                             try { addr = r.Address; } catch { }
@@ -516,9 +516,9 @@ namespace OutlookExcelListaus
                                         {
                                             try
                                             {
-                                                var ex = entry.GetExchangeUser();
-                                                if (ex != null && !string.IsNullOrWhiteSpace(ex.PrimarySmtpAddress))
-                                                    es.Add(ex.PrimarySmtpAddress.Trim());
+                                                var exchangeUser = entry.GetExchangeUser();
+                                                if (exchangeUser != null && !string.IsNullOrWhiteSpace(exchangeUser.PrimarySmtpAddress))
+                                                    emailList.Add(exchangeUser.PrimarySmtpAddress.Trim());
                                             }
                                             catch { }
                                             Release(entry);
@@ -528,7 +528,7 @@ namespace OutlookExcelListaus
                                 }
                                 else
                                 {
-                                    es.Add(addr.Trim());
+                                    emailList.Add(addr.Trim());
                                 }
                             }
                         }
@@ -541,8 +541,8 @@ namespace OutlookExcelListaus
                 }
             }
             catch { }
-            names = string.Join("; ", ns);
-            emails = string.Join("; ", es);
+            names = string.Join("; ", nameList);
+            emails = string.Join("; ", emailList);
             // This falls back to the To display string when no recipient name could be read. The
             // emails can still be empty.
             if (names.Length == 0)
